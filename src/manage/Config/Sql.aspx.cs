@@ -63,7 +63,7 @@ public partial class manage_Config_Sql : CustomerPageAction
         string shorename = "";
         for (int i = 0; i < dir.Length; i++)
         {
-            shorename = dir[i].Substring(dir[i].LastIndexOf("\\") + 1);
+            shorename = dir[i].Substring(dir[i].LastIndexOf(Path.DirectorySeparatorChar) + 1);
             try
             {
                 sqlhtml += "<option value='" + dir[i] + "' >" + shorename.Substring(0, 60) + "  ...</option>";
@@ -102,7 +102,7 @@ public partial class manage_Config_Sql : CustomerPageAction
                 string s = DateTime.Now.ToString("fff");
                 foreach (string x in dir)
                 {
-                    shorename = x.Substring(x.LastIndexOf("\\") + 1);
+                    shorename = x.Substring(x.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                     if (fileName == shorename)
                     {
                         fileName = fileName.Substring(0, fileName.LastIndexOf(".")) + "_" + s + fileName.Substring(fileName.LastIndexOf("."));
@@ -457,7 +457,7 @@ public partial class manage_Config_Sql : CustomerPageAction
         {
             File.Delete(filepath);
             HiddenField1.Value = "";
-            RunOK.InnerHtml = "<div style='color:#F00'>文件" + filepath.Substring(filepath.LastIndexOf("\\") + 1) + "已删除</div>";
+            RunOK.InnerHtml = "<div style='color:#F00'>文件" + filepath.Substring(filepath.LastIndexOf(Path.DirectorySeparatorChar) + 1) + "已删除</div>";
             ReadSqlFile();
         }
         else
@@ -536,7 +536,7 @@ public partial class manage_Config_Sql : CustomerPageAction
                                         files = Directory.GetFiles(di.FullName, "*.sql");
                                         foreach (string file in files)
                                         {
-                                            string[] listfile = file.Split('\\');
+                                            string[] listfile = file.Split(Path.DirectorySeparatorChar);
                                             string filename = listfile[listfile.Length - 1];
                                             ListItem item = new ListItem(filename, file);
                                             ListBox1.Items.Add(item);
@@ -554,7 +554,7 @@ public partial class manage_Config_Sql : CustomerPageAction
                                     files = Directory.GetFiles(di.FullName, "*.sql");
                                     foreach (string file in files)
                                     {
-                                        string[] listfile = file.Split('\\');
+                                        string[] listfile = file.Split(Path.DirectorySeparatorChar);
                                         string filename = listfile[listfile.Length - 1];
                                         ListItem item = new ListItem(filename, file);
                                         ListBox1.Items.Add(item);
@@ -576,7 +576,7 @@ public partial class manage_Config_Sql : CustomerPageAction
                                 files = Directory.GetFiles(di.FullName, "*.sql");
                                 foreach (string file in files)
                                 {
-                                    string[] listfile = file.Split('\\');
+                                    string[] listfile = file.Split(Path.DirectorySeparatorChar);
                                     string filename = listfile[listfile.Length - 1];
                                     ListItem item = new ListItem(filename, file);
                                     ListBox1.Items.Add(item);
@@ -602,7 +602,7 @@ public partial class manage_Config_Sql : CustomerPageAction
                                         files = Directory.GetFiles(di.FullName, "*.sql");
                                         foreach (string file in files)
                                         {
-                                            string[] listfile = file.Split('\\');
+                                            string[] listfile = file.Split(Path.DirectorySeparatorChar);
                                             string filename = listfile[listfile.Length - 1];
                                             ListItem item = new ListItem(filename, file);
                                             ListBox1.Items.Add(item);
@@ -618,7 +618,7 @@ public partial class manage_Config_Sql : CustomerPageAction
                                     files = Directory.GetFiles(di.FullName, "*.sql");
                                     foreach (string file in files)
                                     {
-                                        string[] listfile = file.Split('\\');
+                                        string[] listfile = file.Split(Path.DirectorySeparatorChar);
                                         string filename = listfile[listfile.Length - 1];
                                         ListItem item = new ListItem(filename, file);
                                         ListBox1.Items.Add(item);
@@ -655,7 +655,7 @@ public partial class manage_Config_Sql : CustomerPageAction
                                             files = Directory.GetFiles(di.FullName, "*.sql");
                                             foreach (string file in files)
                                             {
-                                                string[] listfile = file.Split('\\');
+                                                string[] listfile = file.Split(Path.DirectorySeparatorChar);
                                                 string filename = listfile[listfile.Length - 1];
                                                 ListItem item = new ListItem(filename, file);
                                                 ListBox1.Items.Add(item);
@@ -689,7 +689,7 @@ public partial class manage_Config_Sql : CustomerPageAction
                                             files = Directory.GetFiles(di.FullName, "*.sql");
                                             foreach (string file in files)
                                             {
-                                                string[] listfile = file.Split('\\');
+                                                string[] listfile = file.Split(Path.DirectorySeparatorChar);
                                                 string filename = listfile[listfile.Length - 1];
                                                 ListItem item = new ListItem(filename, file);
                                                 ListBox1.Items.Add(item);
@@ -710,7 +710,7 @@ public partial class manage_Config_Sql : CustomerPageAction
                                             files = Directory.GetFiles(di.FullName, "*.sql");
                                             foreach (string file in files)
                                             {
-                                                string[] listfile = file.Split('\\');
+                                                string[] listfile = file.Split(Path.DirectorySeparatorChar);
                                                 string filename = listfile[listfile.Length - 1];
                                                 ListItem item = new ListItem(filename, file);
                                                 ListBox1.Items.Add(item);
@@ -726,7 +726,7 @@ public partial class manage_Config_Sql : CustomerPageAction
                                         files = Directory.GetFiles(di.FullName, "*.sql");
                                         foreach (string file in files)
                                         {
-                                            string[] listfile = file.Split('\\');
+                                            string[] listfile = file.Split(Path.DirectorySeparatorChar);
                                             string filename = listfile[listfile.Length - 1];
                                             ListItem item = new ListItem(filename, file);
                                             ListBox1.Items.Add(item);
