@@ -22,8 +22,6 @@ namespace EvreTix.Tests
         public Site()
         {
             process = Process.Start(new ProcessStartInfo("bash", Path.Combine(RepoDir, "start.sh")) { RedirectStandardOutput = true, RedirectStandardError = true });
-            process.OutputDataReceived += (s, e) => { };
-            process.ErrorDataReceived += (s, e) => { };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             using var http = new HttpClient();
@@ -61,7 +59,6 @@ namespace EvreTix.Tests
     {
         private readonly HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
         public string Page { get; private set; }
-        public HttpStatusCode Status { get; private set; }
 
         public static async Task<Browser> Admin()
         {
@@ -101,7 +98,6 @@ namespace EvreTix.Tests
         private async Task<string> Send(HttpRequestMessage request)
         {
             HttpResponseMessage response = await http.SendAsync(request);
-            Status = response.StatusCode;
             string body = await response.Content.ReadAsStringAsync();
             if (response.IsSuccessStatusCode) Page = body;
             return body;

@@ -137,8 +137,7 @@ namespace EvreTix.Tests
             Assert.Contains("<td>丙</td>", rows);
             Assert.Contains("请输入sql语句", await Statement(b, "btnSql1", " "));
             Assert.Contains("请确认您输入的SQL语句是否正确", await b.Post(Sql, "btnSql1", ("TextBox1", "hello")));
-            Assert.DoesNotContain("<td>丙</td>", await b.Post(Sql, "btnSql2", ("TextBox1", "select * from " + table)));
-            Assert.Equal(HttpStatusCode.InternalServerError, b.Status);
+            Assert.Contains("no such table: " + table, await b.Post(Sql, "btnSql2", ("TextBox1", "select * from " + table)));
         }
 
         [Fact]
