@@ -35,11 +35,11 @@ namespace EvreTix.SQLDAL
         }
 
         /// <summary>
-        /// 在主数据库执行语句，有记录受影响时返回true
+        /// 在指定数据库执行语句，有记录受影响时返回true
         /// </summary>
-        public static bool ExecuteSql(string sql)
+        public static bool ExecuteSql(string con, string sql)
         {
-            using (SqlConnection conn = new SqlConnection(ConnectionString))
+            using (SqlConnection conn = new SqlConnection(con))
             {
                 SqlCommand cmd = new SqlCommand(sql, conn);
                 conn.Open();

@@ -88,9 +88,10 @@ namespace EvreTix.Tests
             {
                 values[Regex.Match(input.Value, "name=\"([^\"]*)\"").Groups[1].Value] = WebUtility.HtmlDecode(Regex.Match(input.Value, "value=\"([^\"]*)\"").Groups[1].Value);
             }
-            foreach (var (name, value) in fields) values[name] = value;
+            foreach (var (name, value) in fields) values.Remove(name);
             values[button] = button;
             foreach (var pair in values) form.Add(new StringContent(pair.Value), pair.Key);
+            foreach (var (name, value) in fields) form.Add(new StringContent(value), name);
             if (fileName != null) form.Add(new StringContent(fileText), "sqlFile", fileName);
             return await Send(new HttpRequestMessage(HttpMethod.Post, Site.Root + path) { Content = form });
         }

@@ -52,6 +52,14 @@ namespace EvreTix.Tests
             return await b.Post(Sql, "searchsql", ("start", start.ToString("yyyy-MM-dd")), ("end", end.ToString("yyyy-MM-dd")));
         }
 
+        //按页面中的列出顺序，让第一个脚本失败、其余成功，返回排好的文件
+        private static string[] FailFirst(string page, params string[] files)
+        {
+            Array.Sort(files, (x, y) => page.IndexOf(x).CompareTo(page.IndexOf(y)));
+            foreach (string f in files) File.WriteAllText(f, f == files[0] ? "select * from nosuch" + Run : "select 1");
+            return files;
+        }
+
         [Fact]
         public async Task Login_RefusesWrongPasswordAndOpensTheAdminPages()
         {
@@ -121,15 +129,15 @@ namespace EvreTix.Tests
         }
 
         [Fact]
-        public async Task RunStatement_OnTheMainDatabaseOnly()
+        public async Task RunStatement_OnTheChosenDatabase()
         {
             var b = await Browser.Admin();
             await b.Get(Sql);
             string table = "s" + Run;
             Assert.Contains("添加表成功", await Statement(b, "btnSql1", "create table " + table + " (id int, name text)"));
             Assert.Contains("添加成功", await Statement(b, "btnSql1", "insert into " + table + " values (1, '甲')"));
-            await Statement(b, "btnSql1", "insert into " + table + " values (2, '乙')");
-            Assert.Matches("<th>id</th><th>name</th>.*<td>1</td><td>甲</td>.*<td>2</td><td>乙</td>", await Statement(b, "btnSql1", "select * from " + table));
+            await Statement(b, "btnSql1", "insert into " + table + " values (2, '<i>乙</i>')");
+            Assert.Matches("<th>id</th><th>name</th>.*<td>1</td><td>甲</td>.*<td>2</td><td>&lt;i&gt;乙&lt;/i&gt;</td>", await Statement(b, "btnSql1", "select * from " + table));
             Assert.Contains("修改成功", await Statement(b, "btnSql1", "update " + table + " set name = '丙' where id = 2"));
             Assert.Contains("删除成功", await Statement(b, "btnSql1", "delete from " + table + " where id = 1"));
             string rows = await Statement(b, "btnSql1", "select * from " + table);
@@ -138,6 +146,9 @@ namespace EvreTix.Tests
             Assert.Contains("请输入sql语句", await Statement(b, "btnSql1", " "));
             Assert.Contains("请确认您输入的SQL语句是否正确", await b.Post(Sql, "btnSql1", ("TextBox1", "hello")));
             Assert.Contains("no such table: " + table, await b.Post(Sql, "btnSql2", ("TextBox1", "select * from " + table)));
+            Assert.Contains("添加表成功", await Statement(b, "btnSql2", "create table p" + table + " (id int)"));
+            Assert.Contains("添加成功", await Statement(b, "btnSql2", "insert into p" + table + " values (1)"));
+            Assert.Contains("删除成功", await Statement(b, "btnSql2", "delete from p" + table));
         }
 
         [Fact]
@@ -185,6 +196,10 @@ namespace EvreTix.Tests
             await Search(b, DateTime.Today, DateTime.Today);
             Assert.Contains("操作成功", RunOK(await b.Post(Sql, "btnSql5", ("ListBox1", file))));
             Assert.Contains("<td>9</td>", await Statement(b, "btnSql1", "select a from f" + Run));
+            await Task.Delay(1000);
+            string other = await SaveScript(b, "select 'other" + Run + "'");
+            string[] two = FailFirst(await Search(b, DateTime.Today, DateTime.Today), file, other);
+            Assert.Contains("操作失败", RunOK(await b.Post(Sql, "btnSql5", ("ListBox1", two[0]), ("ListBox1", two[1]))));
         }
 
         [Fact]
@@ -195,6 +210,9 @@ namespace EvreTix.Tests
             await UploadScript(b, "all" + Run + ".sql", "create table e" + Run + " (a int)\nGO\ninsert into e" + Run + " values (3)\nGO\n");
             Assert.Contains("操作成功", RunOK(await b.Post(Sql, "executesql")));
             Assert.Contains("<td>3</td>", await Statement(b, "btnSql1", "select a from e" + Run));
+            await UploadScript(b, "all2" + Run + ".sql", "select 1");
+            FailFirst(b.Page, Directory.GetFiles(ScriptDir));
+            Assert.Contains("操作失败", RunOK(await b.Post(Sql, "executesql")));
         }
     }
 }

@@ -256,7 +256,7 @@ public partial class manage_Config_Sql : CustomerPageAction
                             }
                             else
                             {
-                                strHtml += "<td>" + row[i] + "</td>";
+                                strHtml += "<td>" + Server.HtmlEncode(row[i].ToString()) + "</td>";
                             }
                         }
                     }
@@ -280,7 +280,7 @@ public partial class manage_Config_Sql : CustomerPageAction
         {
             try
             {
-                if (SqlHelper.ExecuteSql(sqlText))
+                if (SqlHelper.ExecuteSql(con, sqlText))
                 {
                     RunOK.InnerHtml = "<div style='color:#F00'>删除成功</div>";
                 }
@@ -324,7 +324,7 @@ public partial class manage_Config_Sql : CustomerPageAction
         {
             try
             {
-                if (SqlHelper.ExecuteSql(sqlText))
+                if (SqlHelper.ExecuteSql(con, sqlText))
                 {
                     DataTable dtexec = SqlHelper.ExecuteTable(con, CommandType.Text, sqlText);
                 }
@@ -362,7 +362,7 @@ public partial class manage_Config_Sql : CustomerPageAction
         {
             try
             {
-                if (SqlHelper.ExecuteSql(sqlText))
+                if (SqlHelper.ExecuteSql(con, sqlText))
                 {
                     DataTable dtexec = SqlHelper.ExecuteTable(con, CommandType.Text, sqlText);
                 }
@@ -749,13 +749,15 @@ public partial class manage_Config_Sql : CustomerPageAction
         string dir1 = MapPath("/" + SiteConfig.SiteOption.UploadDir + "/T-sql/");
         string sqlcon = System.Configuration.ConfigurationManager.ConnectionStrings["Connection String"].ConnectionString;
         string[] files = Directory.GetFiles(dir1);
+        bool ok = true;//有脚本执行失败时不再显示成功
         foreach (string file in files)
         {
             if (!ExecutionSql(file, sqlcon))
             {
+                ok = false;
                 RunOK.InnerHtml = "<div style='color:#F00'>操作失败</div>";
             }
-            else
+            else if (ok)
             {
                 RunOK.InnerHtml = "<div style='color:#F00'>操作成功</div>";
             }
@@ -765,16 +767,18 @@ public partial class manage_Config_Sql : CustomerPageAction
     protected void btnSql5_Click(object sender, EventArgs e)
     {
         string sqlcon = EvreTix.SQLDAL.SqlHelper.ConnectionString;
+        bool ok = true;//有脚本执行失败时不再显示成功
         foreach (ListItem items in  ListBox1.Items)
         {
             if (items.Selected == true) 
             {
-                if (ExecutionSql(items.Value, sqlcon))
+                if (ExecutionSql(items.Value, sqlcon) && ok)
                 {
                     RunOK.InnerHtml = "<div style='color:#F00'>操作成功</div>";
                 }
                 else
                 {
+                    ok = false;
                     RunOK.InnerHtml = "<div style='color:#F00'>操作失败</div>";
                 }
             }
@@ -783,16 +787,18 @@ public partial class manage_Config_Sql : CustomerPageAction
     protected void btnSql6_Click(object sender, EventArgs e)
     {
         string sqlcon = EvreTix.SQLDAL.SqlHelper.PlugConnectionString;
+        bool ok = true;//有脚本执行失败时不再显示成功
         foreach (ListItem items in ListBox1.Items)
         {
             if (items.Selected == true)
             {
-                if (ExecutionSql(items.Value, sqlcon))
+                if (ExecutionSql(items.Value, sqlcon) && ok)
                 {
                     RunOK.InnerHtml = "<div style='color:#F00'>操作成功</div>";
                 }
                 else
                 {
+                    ok = false;
                     RunOK.InnerHtml = "<div style='color:#F00'>操作失败</div>";
                 }
             }
