@@ -11,7 +11,7 @@ namespace EvreTix.Common
         /// <summary>
         /// 后台页面的访问规则，页面加载时首先调用
         /// </summary>
-        public static void AccessRulo()
+        public static void AccessRule()
         {
         }
 

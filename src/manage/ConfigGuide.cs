@@ -14,7 +14,7 @@ public class manage_Config_ConfigGuide : CustomerPageAction, System.Web.SessionS
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        EvreTix.Common.function.AccessRulo();
+        EvreTix.Common.function.AccessRule();
         B_Admin badmin = new B_Admin();//创建对象
         badmin.CheckIsLogin();
     }

@@ -15,7 +15,7 @@ public partial class manage_Config_WapOption : CustomerPageAction
 
     protected void Page_Load(object sender, System.EventArgs e)
     {
-        function.AccessRulo();
+        function.AccessRule();
         //判断管理员是否已经登录
         B_Admin badmin = new B_Admin();
         badmin.CheckIsLogin();
