@@ -60,17 +60,17 @@ public partial class manage_Config_Sql : CustomerPageAction
         }
 
         string sqlhtml = "";
-        string shorename = "";
+        string shortname = "";
         for (int i = 0; i < dir.Length; i++)
         {
-            shorename = dir[i].Substring(dir[i].LastIndexOf(Path.DirectorySeparatorChar) + 1);
+            shortname = dir[i].Substring(dir[i].LastIndexOf(Path.DirectorySeparatorChar) + 1);
             try
             {
-                sqlhtml += "<option value='" + dir[i] + "' >" + shorename.Substring(0, 60) + "  ...</option>";
+                sqlhtml += "<option value='" + dir[i] + "' >" + shortname.Substring(0, 60) + "  ...</option>";
             }
             catch
             {
-                sqlhtml += "<option value='" + dir[i] + "'>" + shorename + "</option>";
+                sqlhtml += "<option value='" + dir[i] + "'>" + shortname + "</option>";
             }
         }
 
@@ -98,12 +98,12 @@ public partial class manage_Config_Sql : CustomerPageAction
                     Directory.CreateDirectory(MapPath("/" + SiteConfig.SiteOption.UploadDir + "/T-sql/"));
                     dir = Directory.GetFiles(MapPath("/" + SiteConfig.SiteOption.UploadDir + "/T-sql/"));
                 }
-                string shorename = "";
+                string shortname = "";
                 string s = DateTime.Now.ToString("fff");
                 foreach (string x in dir)
                 {
-                    shorename = x.Substring(x.LastIndexOf(Path.DirectorySeparatorChar) + 1);
-                    if (fileName == shorename)
+                    shortname = x.Substring(x.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+                    if (fileName == shortname)
                     {
                         fileName = fileName.Substring(0, fileName.LastIndexOf(".")) + "_" + s + fileName.Substring(fileName.LastIndexOf("."));
                     }
@@ -428,13 +428,13 @@ public partial class manage_Config_Sql : CustomerPageAction
     #endregion
     #region 最底层实现类对象
     //指定数据库创建连接
-    public static SqlConnection Connection(string sql)
+    public static SqlConnection Connection(string connectString)
     {
         SqlConnection conn = new SqlConnection();
         try
         {
             //创建连接
-            conn.ConnectionString = sql;
+            conn.ConnectionString = connectString;
             conn.Open();
             return conn;
         }
@@ -471,29 +471,29 @@ public partial class manage_Config_Sql : CustomerPageAction
     protected void saveSql_Click(object sender, EventArgs e)
     {
         string writesql = TextBox1.Text;//获取输入的sql语句
-        string Filenames = "";
+        string fileName = "";
         DateTime BackUpDate = System.DateTime.Now;
-        Filenames = BackUpDate.ToString("yyyyMMddHHmmss");
+        fileName = BackUpDate.ToString("yyyyMMddHHmmss");
         string save = "/" + SiteConfig.SiteOption.UploadDir + "/T-sql/" + BackUpDate.Year.ToString() + "/" + BackUpDate.Month.ToString() + "/" + BackUpDate.Day.ToString() + "/";
         try
         {
-            creatfile(Filenames, writesql, save);
+            CreateFile(fileName, writesql, save);
         }
         catch
         {
             Directory.CreateDirectory(MapPath(save));
-            creatfile(Filenames, writesql, save);
+            CreateFile(fileName, writesql, save);
         }
         ClientScript.RegisterStartupScript(this.GetType(), "", "<script>alert('保存成功！');</script>");
     }
     #endregion
 
     #region 创建文件
-    protected void creatfile(string filenames, string writ, string path)
+    protected void CreateFile(string fileName, string text, string path)
     {//创建文件
-        StreamWriter fso = new StreamWriter(File.Create(MapPath(path) + filenames + ".sql"));
+        StreamWriter fso = new StreamWriter(File.Create(MapPath(path) + fileName + ".sql"));
 
-        fso.Write(writ);
+        fso.Write(text);
         fso.Close();
     }
     #endregion

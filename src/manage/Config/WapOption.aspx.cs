@@ -11,7 +11,7 @@ using EvreTix.Components;
 
 public partial class manage_Config_WapOption : CustomerPageAction
 {
-    B_WapConfig webconfig = new B_WapConfig();
+    B_WapConfig wapconfig = new B_WapConfig();
 
     protected void Page_Load(object sender, System.EventArgs e)
     {
@@ -19,9 +19,9 @@ public partial class manage_Config_WapOption : CustomerPageAction
         //判断管理员是否已经登录
         B_Admin badmin = new B_Admin();
         badmin.CheckIsLogin();
-        IndexTemp.Text = webconfig.getvalue().IndexTemp;
-        ListTemp.Text = webconfig.getvalue().ListTemp;
-        ContentTemp.Text = webconfig.getvalue().ContentTemp;
+        IndexTemp.Text = wapconfig.getvalue().IndexTemp;
+        ListTemp.Text = wapconfig.getvalue().ListTemp;
+        ContentTemp.Text = wapconfig.getvalue().ContentTemp;
     }
 
     protected void Button1_Click(object sender, EventArgs e)
@@ -30,7 +30,7 @@ public partial class manage_Config_WapOption : CustomerPageAction
         model.IndexTemp = Request.Form["IndexTemp"];
         model.ListTemp = Request.Form["ListTemp"];
         model.ContentTemp = Request.Form["ContentTemp"];
-        webconfig.save(model);
+        wapconfig.save(model);
         Response.Write("<script>alert('修改成功!');location.href='WapOption.aspx';</script>");
     }
 
