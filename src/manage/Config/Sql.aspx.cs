@@ -19,7 +19,6 @@ using EvreTix.SQLDAL;
 public partial class manage_Config_Sql : CustomerPageAction
 {
     B_Admin b_Admin = new B_Admin();
-    private ArrayList al = new ArrayList();
     #region Private String strHtml = string.Empty;
 
     private string strHtml = string.Empty;
@@ -33,10 +32,9 @@ public partial class manage_Config_Sql : CustomerPageAction
         if (!Page.IsPostBack)
         {
             ReadSqlFile();
-            string urlStr = "";
             try
             {
-                urlStr = Request.UrlReferrer.AbsoluteUri.ToString();
+                Request.UrlReferrer.AbsoluteUri.ToString();
             }
             catch (NullReferenceException)
             {
@@ -299,7 +297,7 @@ public partial class manage_Config_Sql : CustomerPageAction
         {
             try
             {
-                DataTable dt = SqlHelper.ExecuteTable(con, CommandType.Text, sqlText);
+                SqlHelper.ExecuteTable(con, CommandType.Text, sqlText);
                 RunOK.InnerHtml = "<div style='color:#F00'>修改成功</div>";
             }
             catch
@@ -312,7 +310,7 @@ public partial class manage_Config_Sql : CustomerPageAction
         {
             try
             {
-                DataTable dt = SqlHelper.ExecuteTable(con, CommandType.Text, sqlText);
+                SqlHelper.ExecuteTable(con, CommandType.Text, sqlText);
                 RunOK.InnerHtml = "<div style='color:#F00'>添加成功</div>";
             }
             catch
@@ -326,7 +324,7 @@ public partial class manage_Config_Sql : CustomerPageAction
             {
                 if (SqlHelper.ExecuteSql(con, sqlText))
                 {
-                    DataTable dtexec = SqlHelper.ExecuteTable(con, CommandType.Text, sqlText);
+                    SqlHelper.ExecuteTable(con, CommandType.Text, sqlText);
                 }
                 else
                 {
@@ -364,7 +362,7 @@ public partial class manage_Config_Sql : CustomerPageAction
             {
                 if (SqlHelper.ExecuteSql(con, sqlText))
                 {
-                    DataTable dtexec = SqlHelper.ExecuteTable(con, CommandType.Text, sqlText);
+                    SqlHelper.ExecuteTable(con, CommandType.Text, sqlText);
                 }
                 else
                 {
@@ -502,8 +500,8 @@ public partial class manage_Config_Sql : CustomerPageAction
     #region 按时间段批量执行
     protected void searchsql_Click(object sender, EventArgs e)
     {
-        DateTime dts = DateTime.Parse(start.Value.ToString());
-        DateTime dte = DateTime.Parse(end.Value.ToString());
+        DateTime dts = DateTime.Parse(start.Value);
+        DateTime dte = DateTime.Parse(end.Value);
         if (dte < dts)
             ClientScript.RegisterStartupScript(this.GetType(), "", "<script>alert('起始日期不能大于终止日期！');</script>");
         else
@@ -511,8 +509,6 @@ public partial class manage_Config_Sql : CustomerPageAction
             string[] files;
             #region 按照时间查找文件
             string dir1 = Server.MapPath("/" + SiteConfig.SiteOption.UploadDir + "/T-sql/");
-            DirectoryInfo dirinfo = new DirectoryInfo(dir1);
-            DirectoryInfo[] dic1 = dirinfo.GetDirectories();
             ListBox1.Items.Clear();
             if (dts.Year < dte.Year)
             {
